@@ -72,7 +72,7 @@ namespace Transparent.Orchestration.Test
             File.WriteAllText(backup_folder,tracker.ToString());
             // Opens the XML with the shell's default handler for its extension. This needs a file
             // association, or Start throws.
-            Process.Start(backup_folder);
+            Process.Start(new ProcessStartInfo(backup_folder) { UseShellExecute = true });
 
             // Check to see if we have a Trap running
             Type specType = app_spec.Context.Descriptor.Type;
@@ -169,7 +169,7 @@ namespace Transparent.Orchestration.Test
             // The saved log is then opened with its default handler.
             if (CT_Property2Property.TraceLevel == TraceLevel.Warning)
                 {
-                Process.Start(FileProcessor.SaveLogAsXml(CT_Property2Property));
+                Process.Start(new ProcessStartInfo(FileProcessor.SaveLogAsXml(CT_Property2Property)) { UseShellExecute = true });
                 }
             }
 
