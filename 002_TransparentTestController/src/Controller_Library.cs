@@ -304,6 +304,8 @@ namespace Transparent.Test.Controller
 
 		public TestSpecification( BusinessObjectRepository models, IBusinessObject controlModel ) : base( models, controlModel ) { }
 
+		public TestSpecification( Dictionary<string, IBusinessObject> contexts, IUsageContext usageContext, IStrategy defaultStrategy ) : base( contexts, usageContext, defaultStrategy ) { }
+
 		public override string[] AvailableActionsInContext()
 		{
 			string[] availableActions = new string[] { "Save|Product", "View|Order", "View|OrderDetail", "Update|OrderDetail", "Delete|OrderDetail", "Create|OrderDetail", "View|Product" };

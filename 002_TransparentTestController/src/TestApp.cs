@@ -269,7 +269,7 @@ namespace Transparent.Test.Controller
             if (controller != null) {
                 
                 // Opens the saved XML file with whatever the shell associates with its path.
-                System.Diagnostics.Process.Start(FileProcessor.SaveLogAsXml(controller));
+                Process.Start(new ProcessStartInfo(FileProcessor.SaveLogAsXml(controller)) { UseShellExecute = true });
             }
         }
 
