@@ -26,14 +26,14 @@ namespace Transparent.Tests
 		}
 
 		[Fact]
-		public void TestHostHandsTheModelsToTheViewThenViewsTheProductReadBack()
+		public void TestHostHandsTheModelsToTheViewsThenViewsTheProductReadBack()
 		{
 			XElement log = Parse( ConsoleCapture.Run( TestHost_Controller.Main ) );
 
 			XElement created = log.Element( "Controller" );
 			Assert.Equal( ( "Save|Product", "2", "2" ), ( ( string ) created.Attribute( "action" ), ( string ) created.Attribute( "commands" ), ( string ) created.Attribute( "models" ) ) );
-			Assert.Equal( new[] { "Save|Product", "Save|Order" }, log.Elements( "Synchronize" ).Select( s => s.Value.Split( ' ' )[ 0 ] ) );
-			Assert.All( log.Elements( "Synchronize" ), s => Assert.Equal( "Knife", ( string ) s.Attribute( "view" ) ) );
+			Assert.Equal( new[] { "Save|Product Knife", "Save|Product Prototype", "Save|Product Prototype", "Save|Order Knife", "Save|Order Prototype", "Save|Order Prototype" },
+				log.Elements( "Synchronize" ).Select( s => s.Value.Split( ' ' )[ 0 ] + " " + ( ( string ) s.Attribute( "view" ) ).Split( ' ' )[ 0 ] ) );
 			Assert.Equal( "Save|Product", ( string ) log.Element( "View" ).Attribute( "action" ) );
 			Assert.Equal( new[] { "Name=Wrench", "Description=Box End; Blue", "Cost=25" }, Properties( log ) );
 		}

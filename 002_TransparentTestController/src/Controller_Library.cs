@@ -280,7 +280,10 @@ namespace Transparent.Test.Controller
 			Product productC = ( Product ) basePrototype.DefaultInstance();
 			productC.Description = "View 3";
 			IList views = new ArrayList();
-			views.Add( productA.Tag = "Knife" );
+			productA.Tag = "Knife";
+			views.Add( productA );
+			views.Add( productB );
+			views.Add( productC );
 			return views;
 		}
 
