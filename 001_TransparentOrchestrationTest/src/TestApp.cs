@@ -68,11 +68,11 @@ namespace Transparent.Orchestration.Test
 
             // Relative path, so the report lands in the current working directory and overwrites
             // any earlier run.
-            string backup_folder = "09042006_out.xml";
-            File.WriteAllText(backup_folder,tracker.ToString());
+            string report_file = "09042006_out.xml";
+            File.WriteAllText(report_file,tracker.ToString());
             // Opens the XML with the shell's default handler for its extension. This needs a file
             // association, or Start throws.
-            Process.Start(new ProcessStartInfo(backup_folder) { UseShellExecute = true });
+            Process.Start(new ProcessStartInfo(report_file) { UseShellExecute = true });
 
             // Check to see if we have a Trap running
             Type specType = app_spec.Context.Descriptor.Type;
@@ -190,7 +190,7 @@ namespace Transparent.Orchestration.Test
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        public static void MyMethod<EventArgs>(object sender, EventArgs e)
+        public static void MyMethod<TEventArgs>(object sender, TEventArgs e)
             {
             Console.WriteLine("Press any key to continue.  Wait For it...");
             Console.ReadKey();
@@ -225,7 +225,7 @@ namespace Transparent.Orchestration.Test
                     _currentSenderList.Add("Item_01", sender);
                     // Recurses into a nested Exploder over the stream's members, so its report
                     // prints inside this <Item>.
-                    TestExploder(((System.IO.FileStream)sender).GetType().GetMembers());
+                    TestExploder(sender.GetType().GetMembers());
                     }
 
                 if (sender is System.Reflection.MemberInfo)
@@ -300,15 +300,11 @@ namespace Transparent.Orchestration.Test
 
         public override string  ToString()
             {
-            string 	p1_out = null;
-            string 	p2_out = null;
-            string 	p3_out = null;
-
             // Null fields print as EMPTY, so a fresh instance prints "EMPTY EMPTY EMPTY" and the
             // sample source prints "Hello Alex Sampleton".
-            p1_out = _p1 == null ? "EMPTY" : _p1;
-            p2_out = _p2 == null ? "EMPTY" : _p2;
-            p3_out = _p3 == null ? "EMPTY" : _p3;
+            string p1_out = _p1 == null ? "EMPTY" : _p1;
+            string p2_out = _p2 == null ? "EMPTY" : _p2;
+            string p3_out = _p3 == null ? "EMPTY" : _p3;
 
             return String.Format("{0} {1} {2}", p1_out, p2_out, p3_out);
             }
