@@ -228,7 +228,6 @@ namespace Transparent.Test.Controller
 			// The usage context is built from the strategy repository, so Strategies has to be
 			// assigned on the line before.
 			controllerSpecification.ControlModel.UsageContext = new UsageContext( controllerSpecification.Strategies );
-			IStrategy strategy = controllerSpecification.ControlModel.UsageContext.Current;
 			// Strategies and the control model's usage context are both set before Configure and
 			// Execute run.
 			controllerProxy.Configure();

@@ -47,14 +47,10 @@ namespace Transparent.Test.Controller {
         /// Null fields print as "EMPTY", so an unset model gives "EMPTY EMPTY EMPTY".
         /// </summary>
         public override string ToString() {
-            string P1 = null;
-            string P2 = null;
-            string P3 = null;
-
-            P1 = _p1 == null ? "EMPTY" : _p1;
-            P2 = _p2 == null ? "EMPTY" : _p2;
-            P3 = _p3 == null ? "EMPTY" : _p3;
-            return string.Format("{0} {1} {2}", P1, P2, P3);
+            string p1 = _p1 == null ? "EMPTY" : _p1;
+            string p2 = _p2 == null ? "EMPTY" : _p2;
+            string p3 = _p3 == null ? "EMPTY" : _p3;
+            return string.Format("{0} {1} {2}", p1, p2, p3);
         }
 
         #region ITransparentModel Members

@@ -123,7 +123,7 @@ namespace Transparent.Test.Controller
 
                 // The model's Tag becomes the requested action, so a command runs only if its
                 // model tag names a known action.
-                requestedAction = controller.AvailableCommands[counter].Strategy.Model.Tag; ;
+                requestedAction = controller.AvailableCommands[counter].Strategy.Model.Tag;
                 controller.AvailableCommands[counter].Strategy.UsageContext.ActionInContext = requestedAction;
 
                 controller.RequestedActionInContext = requestedAction;
@@ -273,7 +273,7 @@ namespace Transparent.Test.Controller
             }
         }
 
-        public static void MyMethod<EventArgs>(object sender, EventArgs e) {
+        public static void MyMethod<TEventArgs>(object sender, TEventArgs e) {
 
             Console.WriteLine("Press any key to continue.  Wait For it...");
             Console.ReadKey();
@@ -308,10 +308,10 @@ namespace Transparent.Test.Controller
                     MemberInfo mi = (MemberInfo)sender;
                     if (mi.MemberType == MemberTypes.Property) {
                         PropertyInfo pi = mi as PropertyInfo;
-                        object _value = pi.GetValue(_currentSenderList["Item_01"], null);
+                        object propertyValue = pi.GetValue(_currentSenderList["Item_01"], null);
                         // A null property value throws here, and the exception text becomes the
                         // printed value.
-                        value.Append(_value.ToString());
+                        value.Append(propertyValue.ToString());
                     }
                 }
             } catch (Exception ex) {

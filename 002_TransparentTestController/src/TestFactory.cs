@@ -51,7 +51,7 @@ namespace Transparent.Test.Controller {
 
         public static IStrategy SelectDefaultStrategy() {
 
-            return (IStrategy) new TestStrategy(new Product("Chainsaw"), new UsageContext());
+            return new TestStrategy(new Product("Chainsaw"), new UsageContext());
         }
     }
 
