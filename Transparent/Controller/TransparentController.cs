@@ -88,7 +88,7 @@ namespace Transparent.Controller
 						models[ m ] = model;
 					}
 
-					_processor.Write( TraceLevel.Info, "Synchronize", ( model as IBusinessObject )?.Display ?? model, "view", ( Views[ v ] as IBusinessObject )?.Display ?? Views[ v ], "viewIndex", v );
+					_processor.Write( TraceLevel.Info, "Synchronize", model, "view", Views[ v ], "viewIndex", v );
 				}
 			}
 

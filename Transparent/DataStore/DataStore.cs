@@ -58,7 +58,7 @@ namespace Transparent.DataStore
 				Model = businessObject = found;
 			}
 
-			_processor.Write( TraceLevel.Info, "View", businessObject?.Display ?? Model, "action", Strategy.Key );
+			_processor.Write( TraceLevel.Info, "View", Model, "action", Strategy.Key );
 			if ( Strategy.Transform != null )
 			{
 				Strategy.Transform.Execute( Model, Strategy.View, Strategy.Transform.Mapping.Overwrite, _processor );

@@ -55,7 +55,8 @@ namespace Transparent.Orchestration
 		/// <summary>
 		/// Appends the element &lt;element level=".." name="value" ..&gt;text&lt;/element&gt; when
 		/// debugging, or when the level is not Off and within TraceLevel. Attributes come as
-		/// name, value pairs; text and values are escaped.
+		/// name, value pairs; text and values are escaped, and a business object is written by its
+		/// Display.
 		/// </summary>
 		public void Write( TraceLevel level, string element, object text, params object[] attributes )
 		{
@@ -64,13 +65,18 @@ namespace Transparent.Orchestration
 				return;
 			}
 
-			XElement entry = new XElement( element, new XAttribute( "level", level ), System.Convert.ToString( text ) );
+			XElement entry = new XElement( element, new XAttribute( "level", level ), ToText( text ) );
 			for ( int i = 0; i + 1 < attributes.Length; i += 2 )
 			{
-				entry.SetAttributeValue( ( string ) attributes[ i ], System.Convert.ToString( attributes[ i + 1 ] ) );
+				entry.SetAttributeValue( ( string ) attributes[ i ], ToText( attributes[ i + 1 ] ) );
 			}
 
 			_logger.Append( entry.ToString( SaveOptions.DisableFormatting ) );
+		}
+
+		private static string ToText( object value )
+		{
+			return ( value as IBusinessObject )?.Display ?? System.Convert.ToString( value );
 		}
 	}
 }
